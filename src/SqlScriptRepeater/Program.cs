@@ -163,9 +163,9 @@ namespace SqlScriptRepeater
 
                 InputXlApp.Quit();
 
-                Marshal.ReleaseComObject(InputXlSheet);
-                Marshal.ReleaseComObject(InputXlBook);
-                Marshal.ReleaseComObject(InputXlApp);
+                ReleaseComObject(InputXlSheet);
+                ReleaseComObject(InputXlBook);
+                ReleaseComObject(InputXlApp);
             }
             else if (InputXlBook != null)
             {
@@ -173,14 +173,26 @@ namespace SqlScriptRepeater
 
                 InputXlApp.Quit();
 
-                Marshal.ReleaseComObject(InputXlBook);
-                Marshal.ReleaseComObject(InputXlApp);
+                ReleaseComObject(InputXlBook);
+                ReleaseComObject(InputXlApp);
             }
             else if (InputXlApp != null)
             {
                 InputXlApp.Quit();
 
-                Marshal.ReleaseComObject(InputXlApp);
+                ReleaseComObject(InputXlApp);
+            }
+        }
+
+        /// <summary>
+        /// Releases only a real COM object, such as Excel's own; any other object is left to the
+        /// garbage collector.
+        /// </summary>
+        private static void ReleaseComObject(object comObject)
+        {
+            if (Marshal.IsComObject(comObject))
+            {
+                Marshal.ReleaseComObject(comObject);
             }
         }
     }

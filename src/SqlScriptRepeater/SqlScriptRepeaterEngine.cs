@@ -71,13 +71,13 @@ namespace SqlScriptRepeater
                     // "out_2.sql"; otherwise "out.sql" becomes "out_2.sql".
                     if (Path.GetFileName(sqlPath).Contains("_" + fileCount + System.IO.Path.GetExtension(sqlPath)))
                     {
-                        sqlPath = sqlPath.Replace("_" + fileCount + System.IO.Path.GetExtension(sqlPath),
-                            "_" + (fileCount + 1) + System.IO.Path.GetExtension(sqlPath));
+                        sqlPath = Path.Combine(Path.GetDirectoryName(sqlPath), Path.GetFileName(sqlPath).Replace("_" + fileCount + System.IO.Path.GetExtension(sqlPath),
+                            "_" + (fileCount + 1) + System.IO.Path.GetExtension(sqlPath)));
                     }
                     else
                     {
-                        sqlPath = sqlPath.Replace(Path.GetFileNameWithoutExtension(sqlPath), Path.GetFileNameWithoutExtension(sqlPath) +
-                                        "_" + (fileCount + 1));
+                        sqlPath = Path.Combine(Path.GetDirectoryName(sqlPath), Path.GetFileNameWithoutExtension(sqlPath) +
+                                        "_" + (fileCount + 1) + Path.GetExtension(sqlPath));
                     }
 
                     fileCount++;
@@ -109,9 +109,9 @@ namespace SqlScriptRepeater
                     }
                 }
 
-                // The first data row overwrites any existing output; later rows, including those
-                // that begin a new numbered file, append.
-                if (row == 2)
+                // The first row of each file, numbered or not, overwrites any existing output; the
+                // rows after it in that file append.
+                if (lineCount == 0)
                 {
                     File.WriteAllLines(sqlPath, scriptToInsert);
                 }

@@ -42,4 +42,67 @@ namespace Microsoft.Office.Interop.Excel
         [return: MarshalAs(UnmanagedType.Interface)]
         Workbook Open([In, MarshalAs(UnmanagedType.BStr)] string Filename, [In, Optional, MarshalAs(UnmanagedType.Struct)] object UpdateLinks, [In, Optional, MarshalAs(UnmanagedType.Struct)] object ReadOnly, [In, Optional, MarshalAs(UnmanagedType.Struct)] object Format, [In, Optional, MarshalAs(UnmanagedType.Struct)] object Password, [In, Optional, MarshalAs(UnmanagedType.Struct)] object WriteResPassword, [In, Optional, MarshalAs(UnmanagedType.Struct)] object IgnoreReadOnlyRecommended, [In, Optional, MarshalAs(UnmanagedType.Struct)] object Origin, [In, Optional, MarshalAs(UnmanagedType.Struct)] object Delimiter, [In, Optional, MarshalAs(UnmanagedType.Struct)] object Editable, [In, Optional, MarshalAs(UnmanagedType.Struct)] object Notify, [In, Optional, MarshalAs(UnmanagedType.Struct)] object Converter, [In, Optional, MarshalAs(UnmanagedType.Struct)] object AddToMru, [In, Optional, MarshalAs(UnmanagedType.Struct)] object Local, [In, Optional, MarshalAs(UnmanagedType.Struct)] object CorruptLoad);
     }
+
+    [ComImport]
+    [Guid("000208D5-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    public interface _Application
+    {
+        Workbooks Workbooks { [DispId(572)] [return: MarshalAs(UnmanagedType.Interface)] get; }
+
+        [DispId(302)]
+        void Quit();
+    }
+
+    /// <summary>
+    /// <c>new Application()</c> creates the CoClass, which starts Excel.
+    /// </summary>
+    [ComImport]
+    [Guid("000208D5-0000-0000-C000-000000000046")]
+    [CoClass(typeof(ApplicationClass))]
+    [TypeIdentifier]
+    public interface Application : _Application
+    {
+    }
+
+    [ComImport]
+    [Guid("000208DA-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    public interface Workbook : _Workbook
+    {
+    }
+
+    [ComImport]
+    [Guid("000208D8-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    public interface _Worksheet
+    {
+        Range UsedRange { [DispId(412)] [return: MarshalAs(UnmanagedType.Interface)] get; }
+
+        Range Cells { [DispId(238)] [return: MarshalAs(UnmanagedType.Interface)] get; }
+    }
+
+    [ComImport]
+    [Guid("000208D8-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    public interface Worksheet : _Worksheet
+    {
+    }
+
+    [ComImport]
+    [Guid("00020846-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    public interface Range
+    {
+        Range Columns { [DispId(241)] [return: MarshalAs(UnmanagedType.Interface)] get; }
+
+        Range Rows { [DispId(258)] [return: MarshalAs(UnmanagedType.Interface)] get; }
+
+        int Count { [DispId(118)] get; }
+
+        /// <summary>
+        /// Late bound: the result's Value is read at run time.
+        /// </summary>
+        dynamic this[[In, Optional, MarshalAs(UnmanagedType.Struct)] object RowIndex, [In, Optional, MarshalAs(UnmanagedType.Struct)] object ColumnIndex] { [DispId(170)] [return: MarshalAs(UnmanagedType.Struct)] get; }
+    }
 }

@@ -1,0 +1,2 @@
+INSERT INTO People (Id, Name, City)
+VALUES (@Id, @Name, @City);
