@@ -86,6 +86,10 @@ namespace Microsoft.Office.Interop.Excel
             this.count = count;
         }
 
+        public int Column => range.RangeAddress.FirstAddress.ColumnNumber;
+
+        public int Row => range.RangeAddress.FirstAddress.RowNumber;
+
         public Range Columns => new RangeClass(range, range.ColumnCount());
 
         public Range Rows => new RangeClass(range, range.RowCount());

@@ -38,14 +38,14 @@ namespace SqlScriptRepeater
         internal void SetAndValidateExcelSettings(string excelPath)
         {
             //Excel Object settings:
-            ColumnCount = inputSheet.UsedRange.Columns.Count;
-            RowCount = inputSheet.UsedRange.Rows.Count;
+            // Cells are indexed from A1, so the counts run from A1 to the used range's last cell.
+            ColumnCount = inputSheet.UsedRange.Column + inputSheet.UsedRange.Columns.Count - 1;
+            RowCount = inputSheet.UsedRange.Row + inputSheet.UsedRange.Rows.Count - 1;
             ColumnIndicesAndNames = new Dictionary<int, string>();
             for (int i = 1; ColumnCount > 0 && i <= ColumnCount; i++)
             {
-                // Header names come from row 1; a numeric header cell would not be a string here
-                // and fails at run time through the dynamic Value.
-                ColumnIndicesAndNames.Add(i, inputSheet.Cells[1, i].Value);
+                // Header names come from row 1; a numeric header cell is taken as its text.
+                ColumnIndicesAndNames.Add(i, Convert.ToString(inputSheet.Cells[1, i].Value));
             }
 
             // Checked before blank headers are removed, so a sheet whose headers are all blank

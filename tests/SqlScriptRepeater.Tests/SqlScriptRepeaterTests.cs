@@ -15,13 +15,13 @@ namespace SqlScriptRepeater.Tests
         private const string Script = "INSERT INTO People (Id, Name, City)\nVALUES (@Id, @Name, @City);\n";
 
         /// <summary>
-        /// A first sheet that must not be read, then the active sheet, with a blank header over a
-        /// column of values.
+        /// A first sheet that must not be read, then the active sheet, with an empty first column
+        /// and a blank header over a column of values.
         /// </summary>
         private static readonly string[] People =
         {
             "@Id,@Name|99,Wrong sheet",
-            "@Id,@Name,,@City|1,O'Neil,x,Paris|2,  Smith ,y,   |3,Lee,z,Oslo",
+            ",@Id,@Name,,@City|,1,O'Neil,x,Paris|,2,  Smith ,y,   |,3,Lee,z,Oslo",
         };
 
         private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;

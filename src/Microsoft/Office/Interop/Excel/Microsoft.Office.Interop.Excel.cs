@@ -94,6 +94,10 @@ namespace Microsoft.Office.Interop.Excel
     [TypeIdentifier]
     public interface Range
     {
+        int Column { [DispId(240)] get; }
+
+        int Row { [DispId(257)] get; }
+
         Range Columns { [DispId(241)] [return: MarshalAs(UnmanagedType.Interface)] get; }
 
         Range Rows { [DispId(258)] [return: MarshalAs(UnmanagedType.Interface)] get; }
