@@ -39,8 +39,9 @@ namespace SqlScriptRepeater
         {
             //Excel Object settings:
             // Cells are indexed from A1, so the counts run from A1 to the used range's last cell.
-            ColumnCount = inputSheet.UsedRange.Column + inputSheet.UsedRange.Columns.Count - 1;
-            RowCount = inputSheet.UsedRange.Row + inputSheet.UsedRange.Rows.Count - 1;
+            Range usedRange = inputSheet.UsedRange;
+            ColumnCount = usedRange.Column + usedRange.Columns.Count - 1;
+            RowCount = usedRange.Row + usedRange.Rows.Count - 1;
             ColumnIndicesAndNames = new Dictionary<int, string>();
             for (int i = 1; ColumnCount > 0 && i <= ColumnCount; i++)
             {
