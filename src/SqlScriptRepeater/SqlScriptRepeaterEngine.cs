@@ -69,10 +69,10 @@ namespace SqlScriptRepeater
                 {
                     // A name already ending "_N.sql" gets its number bumped, e.g. "out_1.sql" to
                     // "out_2.sql"; otherwise "out.sql" becomes "out_2.sql".
-                    if (Path.GetFileName(sqlPath).Contains("_" + fileCount + System.IO.Path.GetExtension(sqlPath)))
+                    if (Path.GetFileName(sqlPath).Contains("_" + fileCount + Path.GetExtension(sqlPath)))
                     {
-                        sqlPath = Path.Combine(Path.GetDirectoryName(sqlPath), Path.GetFileName(sqlPath).Replace("_" + fileCount + System.IO.Path.GetExtension(sqlPath),
-                            "_" + (fileCount + 1) + System.IO.Path.GetExtension(sqlPath)));
+                        sqlPath = Path.Combine(Path.GetDirectoryName(sqlPath), Path.GetFileName(sqlPath).Replace("_" + fileCount + Path.GetExtension(sqlPath),
+                            "_" + (fileCount + 1) + Path.GetExtension(sqlPath)));
                     }
                     else
                     {
@@ -93,7 +93,7 @@ namespace SqlScriptRepeater
                     {
                         // Placeholder matching is plain substring replacement, so a name contained
                         // in another name can replace part of the longer placeholder.
-                        if (scriptToInsert[i].Contains(columnIndicesAndNames.Values.Single(name => name == columnName).Trim()))
+                        if (scriptToInsert[i].Contains(columnName.Trim()))
                         {
                             int columnNameCellIndex =
                                     (columnIndicesAndNames.First(iterator2 => iterator2.Value == columnName).Key)/*First exists because there could be duplicate column names*/;
@@ -104,7 +104,7 @@ namespace SqlScriptRepeater
                             scriptToInsert[i] =
                                     scriptToInsert[i].Replace(columnName.Trim(), string.IsNullOrWhiteSpace
                                         (inputXlSheet.Cells[row, columnNameCellIndex].Value + "") ?
-                                        "CHAR(9)" : "'" + (inputXlSheet.Cells[row, columnNameCellIndex].Value + "").ToString().Trim().Replace("'", "''") + "'");
+                                        "CHAR(9)" : "'" + (inputXlSheet.Cells[row, columnNameCellIndex].Value + "").Trim().Replace("'", "''") + "'");
                         }
                     }
                 }
