@@ -96,7 +96,7 @@ namespace SqlScriptRepeater
                         if (scriptToInsert[i].Contains(columnName.Trim()))
                         {
                             int columnNameCellIndex =
-                                    (columnIndicesAndNames.First(iterator2 => iterator2.Value == columnName).Key)/*First exists because there could be duplicate column names*/;
+                                    (columnIndicesAndNames.First(column => column.Value == columnName).Key)/*First exists because there could be duplicate column names*/;
 
                             // Empty or whitespace cells become CHAR(9); others are trimmed, single
                             // quotes doubled, and wrapped in quotes, e.g. O'Neil becomes

@@ -28,7 +28,7 @@ namespace SqlScriptRepeater
         internal void SetAndValidateSqlSettings(string sqlPath)
         {
             ScriptRead = System.IO.File.ReadAllLines(sqlPath);
-            if (ScriptRead == null || ScriptRead.ToList().All(iterator => string.IsNullOrWhiteSpace(iterator)))
+            if (ScriptRead == null || ScriptRead.All(line => string.IsNullOrWhiteSpace(line)))
             {
                 var appErrors = new SqlScriptRepeaterSettings.ErrorMessages();
                 throw new ArgumentNullException(appErrors.emptySqlFile);
@@ -51,7 +51,7 @@ namespace SqlScriptRepeater
 
             // Checked before blank headers are removed, so a sheet whose headers are all blank
             // fails here rather than with an empty dictionary.
-            if (ColumnIndicesAndNames.All(iterator => string.IsNullOrWhiteSpace(iterator.Value)))//Validate columns not empty
+            if (ColumnIndicesAndNames.All(column => string.IsNullOrWhiteSpace(column.Value)))//Validate columns not empty
             {
                 var appErrors = new SqlScriptRepeaterSettings.ErrorMessages();
                 throw new ArgumentNullException(appErrors.emptyColumns);
@@ -59,9 +59,9 @@ namespace SqlScriptRepeater
 
             // ToList snapshots the blank entries first, because removing keys while enumerating
             // the dictionary itself would throw.
-            foreach (var iterator in ColumnIndicesAndNames.Where(iterator => string.IsNullOrWhiteSpace(iterator.Value)).ToList()) //Remove empty columns
+            foreach (var column in ColumnIndicesAndNames.Where(column => string.IsNullOrWhiteSpace(column.Value)).ToList()) //Remove empty columns
             {
-                ColumnIndicesAndNames.Remove(iterator.Key);
+                ColumnIndicesAndNames.Remove(column.Key);
             }
 
             if(RowCount < 2)
@@ -75,9 +75,9 @@ namespace SqlScriptRepeater
                 for (int j = 0; j < ColumnIndicesAndNames.Count; j++)
                 {
                     // Keys stay the original 1-based column numbers, so after removing blank
-                    // headers 1 and 3 from columns 1 to 4, y takes 2 then 4.
-                    int y = ColumnIndicesAndNames.Keys.ElementAt(j);
-                    if (!string.IsNullOrWhiteSpace(Convert.ToString(inputSheet.Cells[i, y].Value)))
+                    // headers 1 and 3 from columns 1 to 4, columnIndex takes 2 then 4.
+                    int columnIndex = ColumnIndicesAndNames.Keys.ElementAt(j);
+                    if (!string.IsNullOrWhiteSpace(Convert.ToString(inputSheet.Cells[i, columnIndex].Value)))
                     {
                         NoValues = false;
                         break;
@@ -96,7 +96,7 @@ namespace SqlScriptRepeater
 
             // Compares every pair, so three columns need up to nine checks; the match is
             // case-sensitive, so "Id" and "ID" both pass.
-            if (ColumnIndicesAndNames.Any(iterator => ColumnIndicesAndNames.Any(iterator2 => iterator2.Key != iterator.Key && iterator2.Value == iterator.Value))) //Columns Equal
+            if (ColumnIndicesAndNames.Any(column => ColumnIndicesAndNames.Any(otherColumn => otherColumn.Key != column.Key && otherColumn.Value == column.Value))) //Columns Equal
             {
                 var appErrors = new SqlScriptRepeaterSettings.ErrorMessages();
                 throw new ArgumentException(appErrors.duplicateColumns);
