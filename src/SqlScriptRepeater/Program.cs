@@ -1,9 +1,7 @@
-using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.Office.Interop.Excel;
 using SqlScriptRepeater.Settings;
 using System;
 using System.Configuration;
-using System.Reflection;
 using System.Runtime.InteropServices;
 
 namespace SqlScriptRepeater
